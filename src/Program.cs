@@ -170,7 +170,6 @@ namespace autoRevert
                     Console.WriteLine($"----------发送等待重新连接");
                     _ConnectWait.Set();
                     //send wiat
-                    _ReadWait.WaitOne();//wait reading
                     _SendWait.WaitOne();//wait resend
                 }
                 Thread.Sleep(2000);
