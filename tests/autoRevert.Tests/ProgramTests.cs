@@ -65,11 +65,14 @@ namespace autoRevert.Tests
         /// </summary>
         private int WaitQuiet()
         {
-            int count = WaitFor("S:发送数据");
-            for (; count != Lines.Length; Thread.Sleep(5000))
+            WaitFor("S:发送数据");
+            int count;
+            do
             {
                 count = Lines.Length;
+                Thread.Sleep(5000);
             }
+            while (count != Lines.Length);
             return count;
         }
 
